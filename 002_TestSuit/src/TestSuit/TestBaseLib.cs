@@ -18,11 +18,16 @@ namespace TestSuit
 			string connStr="user id=sa;password=<password>;data source=(local);database=bugcrasher";
 			ProcProvider myProcProvider=new ProcProvider(connStr);
 			SqlDataReader dr=myProcProvider.GetUserDefineProcName() as SqlDataReader;
+			string myNames="";
 			if(dr!=null)
 			{
 				while(dr.Read())
+				{
 					Console.WriteLine(dr.GetString(0));
+					myNames+=dr.GetString(0)+";";
+				}
 			}
+			Assert.That(myNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;"));
 		}
 
 		[Test]
@@ -31,11 +36,36 @@ namespace TestSuit
 			string connStr="user id=sa;password=<password>;data source=(local);database=bugcrasher";
 			ProcProvider myProcProvider=new ProcProvider(connStr);
 			SqlDataReader dr=myProcProvider.GetProcParameterInfo("prApp_bugs_insert") as SqlDataReader;
+			string myRows="";
 			if(dr!=null)
 			{
 				while(dr.Read())
+				{
 					Console.WriteLine("{0},{1},{2},{3}",dr.GetString(3),dr.GetValue(4),dr.GetValue(5),dr.GetValue(7));	
+					myRows+=string.Format("{0},{1},{2},{3};",dr.GetString(3),dr.GetValue(4),dr.GetValue(5),dr.GetValue(7));
+				}
 			}	
+			Assert.That(myRows,Is.EqualTo("@RETURN_VALUE,5,4,10;@title,1,12,100;@priority,1,4,10;@created,1,11,23;@bug_id,2,4,10;"));
+		}
+
+		[Test]
+		public void TestGetEveryProcParameterInfo()
+		{
+			ProcProvider myProcProvider=new ProcProvider("user id=sa;password=<password>;data source=(local);database=bugcrasher");
+			string myProcNames="";
+			using(IDataReader dr=myProcProvider.GetProcParameterInfo(null))
+			{
+				while(dr.Read())
+					myProcNames+=dr.GetInt16(4)==5?dr.GetString(2)+";":"";
+			}
+			Assert.That(myProcNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;"));
+		}
+
+		[Test]
+		public void TestUnknownDatabase()
+		{
+			ProcProvider myProcProvider=new ProcProvider("user id=sa;password=<password>;data source=(local);database=nosuchdb");
+			Assert.Throws<SqlException>(()=>myProcProvider.GetUserDefineProcName());
 		}
 
 		[Test]
@@ -50,6 +80,12 @@ namespace TestSuit
 				myMethodCreator.CreateCode("prApp_bugs_insert");	
 			}
 			Console.WriteLine(myMethodCreator.sb);
+			Assert.That(myMethodCreator.sb.ToString(),Is.EqualTo("Database db = DatabaseFactory.CreateDatabase( \"BugCrasher\" );\n"
+				+"DBCommandWrapper cmdWrapper = db.GetStoredProcCommandWrapper( \"prApp_bugs_insert\" );\n"
+				+"cmdWrapper.AddInParameter( \"@title\", DbType.String, null );\n"
+				+"cmdWrapper.AddInParameter( \"@priority\", DbType.Int32, null );\n"
+				+"cmdWrapper.AddInParameter( \"@created\", DbType.DateTime, null );\n"
+				+"cmdWrapper.AddOutParameter( \"@bug_id\", DbType.Int32, 10 );\n"));
 		}
 	}
 }

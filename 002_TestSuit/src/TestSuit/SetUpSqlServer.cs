@@ -1,0 +1,15 @@
+using System.IO;
+using NUnit.Framework;
+
+namespace TestSuit
+{
+	[SetUpFixture]
+	public class SetUpSqlServer
+	{
+		[OneTimeSetUp]
+		public void StartSqlServer()
+		{
+			SqlServer.Program.Start(new string[]{Path.Combine(TestContext.CurrentContext.TestDirectory,"bugcrasher.sql")});
+		}
+	}
+}
