@@ -22,3 +22,11 @@ CREATE PROC prApp_bugs_select
 AS
     SELECT bug_id, title, priority, created FROM bugs WHERE bug_id = @bug_id
 GO
+
+CREATE PROC prApp_bugs_types
+    @bit bit, @tinyint tinyint, @smallint smallint, @bigint bigint, @decimal decimal(10,2), @numeric numeric, @float float, @real real,
+    @text text, @nchar nchar(10), @nvarchar nvarchar(50), @ntext ntext, @binary binary(16), @varbinary varbinary(100), @image image,
+    @uniqueidentifier uniqueidentifier
+AS
+    RETURN 0
+GO

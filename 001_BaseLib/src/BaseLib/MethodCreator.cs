@@ -73,22 +73,31 @@ namespace BaseLib
             switch ( dataType )
             {
                 case -7:
+                    strColType = "DbType.Boolean";
                     break;
                 case -2:
+                    strColType = "DbType.Binary";
                     break;
                 case -5: //   SQLServer:bigint,  BigInt
+                    strColType = "DbType.Int64";
                     break;
                 case -4:
+                    strColType = "DbType.Binary";
                     break;
                 case -11:
+                    strColType = "DbType.Guid";
                     break;
                 case -3: //  SQLServer: varbinary,
+                    strColType = "DbType.Binary";
                     break;
                 case -10: //   SQLServer: ntext
+                    strColType = "DbType.String";
                     break;
                 case -8: //SQLServer: nchar,
+                    strColType = "DbType.String";
                     break;
                 case -9: //SQLServer: nvarchar,
+                    strColType = "DbType.String";
                     break;
                 case 1://   SQLServer:char,
                     strColType = "DbType.String";
@@ -100,27 +109,37 @@ namespace BaseLib
                     strColType = "DbType.DateTime";
                     break;
                 case 2:
+                    strColType = "DbType.Decimal";
                     break;
                 case 3://SQLServer, decimal;
+                    strColType = "DbType.Decimal";
                     break;
                 case 4://Int
                     strColType = "DbType.Int32";
                     break;
                 case 5://  Smallint
+                    strColType = "DbType.Int16";
                     break;
                 case 6://     Float
+                    strColType = "DbType.Double";
                     break;
                 case 7://     SQLServer:real
+                    strColType = "DbType.Single";
                     break;
                 case 8:
+                    strColType = "DbType.Double";
                     break;
                 case 9:
+                    strColType = "DbType.Date";
                     break;
                 case 10:
+                    strColType = "DbType.Time";
                     break;
                 case -6://    TinyInt
+                    strColType = "DbType.Byte";
                     break;
                 case -1://    SQLServer:Text
+                    strColType = "DbType.String";
                     break;
             }
 

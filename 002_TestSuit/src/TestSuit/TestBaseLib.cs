@@ -27,7 +27,7 @@ namespace TestSuit
 					myNames+=dr.GetString(0)+";";
 				}
 			}
-			Assert.That(myNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;"));
+			Assert.That(myNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;prApp_bugs_types;"));
 		}
 
 		[Test]
@@ -58,7 +58,7 @@ namespace TestSuit
 				while(dr.Read())
 					myProcNames+=dr.GetInt16(4)==5?dr.GetString(2)+";":"";
 			}
-			Assert.That(myProcNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;"));
+			Assert.That(myProcNames,Is.EqualTo("prApp_bugs_insert;prApp_bugs_select;prApp_bugs_types;"));
 		}
 
 		[Test]
@@ -86,6 +86,24 @@ namespace TestSuit
 				+"cmdWrapper.AddInParameter( \"@priority\", DbType.Int32, null );\n"
 				+"cmdWrapper.AddInParameter( \"@created\", DbType.DateTime, null );\n"
 				+"cmdWrapper.AddOutParameter( \"@bug_id\", DbType.Int32, 10 );\n"));
+		}
+
+		[Test]
+		public void TestCreateCodeDbTypes()
+		{
+			ProcProvider myProcProvider=new ProcProvider("user id=sa;password=<password>;data source=(local);database=bugcrasher");
+			MethodCreator myMethodCreator=new MethodCreator("BugCrasher");
+			using(IDataReader dr=myProcProvider.GetProcParameterInfo("prApp_bugs_types"))
+			{
+				myMethodCreator.drParameter=dr;
+				myMethodCreator.CreateCode("prApp_bugs_types");
+			}
+			string[] myTypes=("bit Boolean tinyint Byte smallint Int16 bigint Int64 decimal Decimal numeric Decimal float Double real Single text String "
+				+"nchar String nvarchar String ntext String binary Binary varbinary Binary image Binary uniqueidentifier Guid").Split(' ');
+			string myLines="";
+			for(int i=0;i<myTypes.Length;i+=2)
+				myLines+="cmdWrapper.AddInParameter( \"@"+myTypes[i]+"\", DbType."+myTypes[i+1]+", null );\n";
+			Assert.That(myMethodCreator.sb.ToString(),Does.EndWith("( \"prApp_bugs_types\" );\n"+myLines));
 		}
 	}
 }
