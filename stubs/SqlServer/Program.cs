@@ -1,6 +1,5 @@
-// Stand-in for Microsoft SQL Server: TDS on 127.0.0.1:1433, one database per .sql script named on the command line
-// (its CREATE TABLE and CREATE PROC[EDURE] statements). It answers the login, SELECT ... FROM sysobjects [WHERE ...]
-// and the RPC sp_sproc_columns; anything else gets a SQL error.
+// Stand-in for Microsoft SQL Server: TDS on 127.0.0.1:1433, a database per .sql script named on the command line (its
+// CREATE TABLE and CREATE PROC[EDURE]s). Answers the login, SELECT ... FROM sysobjects [WHERE ...] and sp_sproc_columns; else a SQL error.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -19,7 +18,7 @@ namespace SqlServer
 		static string[] typeTable=("bit -7 1 tinyint -6 3 smallint 5 5 int 4 10 bigint -5 19 decimal 3 18 numeric 2 18 money 3 19 float 6 15 real 7 7 "
 			+"datetime 11 23 char 1 1 varchar 12 1 nchar -8 1 nvarchar -9 1 binary -2 1 varbinary -3 1 text -1 2147483647 ntext -10 1073741823 "
 			+"image -4 2147483647 uniqueidentifier -11 36").Split(' ');
-		static string[] sprocColumns={"PROCEDURE_QUALIFIER","PROCEDURE_OWNER","PROCEDURE_NAME","COLUMN_NAME","COLUMN_TYPE","DATA_TYPE","TYPE_NAME","PRECISION"};
+		static string[] sprocColumns="PROCEDURE_QUALIFIER PROCEDURE_OWNER PROCEDURE_NAME COLUMN_NAME COLUMN_TYPE DATA_TYPE TYPE_NAME PRECISION".Split(' ');
 		static byte[] collation={9,4,0xD0,0,0x34};
 		static StringComparer ignoreCase=StringComparer.OrdinalIgnoreCase;
 		static Dictionary<string,List<Dictionary<string,string>>> sysobjects=new Dictionary<string,List<Dictionary<string,string>>>(ignoreCase);

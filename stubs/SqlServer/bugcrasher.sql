@@ -20,7 +20,7 @@ GO
 CREATE PROC prApp_bugs_select
     @bug_id int
 AS
-    SELECT bug_id, title, priority, created FROM bugs WHERE bug_id = @bug_id
+    SELECT * FROM bugs WHERE bug_id = @bug_id
 GO
 
 CREATE PROC prApp_bugs_types

@@ -1,4 +1,3 @@
-using System.IO;
 using NUnit.Framework;
 
 namespace TestSuit
@@ -9,7 +8,7 @@ namespace TestSuit
 		[OneTimeSetUp]
 		public void StartSqlServer()
 		{
-			SqlServer.Program.Start(new string[]{Path.Combine(TestContext.CurrentContext.TestDirectory,"bugcrasher.sql")});
+			SqlServer.Program.Start(new string[]{TestContext.CurrentContext.TestDirectory+"/bugcrasher.sql"});
 		}
 	}
 }
