@@ -155,12 +155,14 @@ namespace SqlServer
 				object type=sample[i] is string?Bytes((byte)0xE7,(short)256,collation):(byte)(sample[i] is short?0x34:0x38);
 				parts.AddRange(new object[]{new byte[6],type,(byte)columns[i].Length,columns[i]});
 			}
+			long count=0;
 			foreach(object[] row in rows)
 			{
 				parts.Add((byte)0xD1);
 				parts.AddRange(row.Select(v=>v is string s?Bytes((short)(s.Length*2),s):v));
+				count++;
 			}
-			parts.Add(Done(doneToken,0x10,rows.Count()));
+			parts.Add(Done(doneToken,0x10,count));
 			return Bytes(parts.ToArray());
 		}
 
