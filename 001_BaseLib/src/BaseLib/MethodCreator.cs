@@ -35,9 +35,7 @@ namespace BaseLib
 
         public string CreateDataBase( string dbName )
         {
-            string strDatabaseInfo = "";
-            strDatabaseInfo = "Database db = DatabaseFactory.CreateDatabase( \"" + dbName + "\" );";
-            return strDatabaseInfo;
+            return "Database db = DatabaseFactory.CreateDatabase( \"" + dbName + "\" );";
         }
 
         private string CreateAddParameter( string parmName, int columnType, int dataType, int length )
@@ -62,9 +60,7 @@ namespace BaseLib
 
         private string CreateCommand( string procName )
         {
-            string strCommand = "";
-            strCommand = "DBCommandWrapper cmdWrapper = db.GetStoredProcCommandWrapper( \"" + procName + "\" );";
-            return strCommand;
+            return "DBCommandWrapper cmdWrapper = db.GetStoredProcCommandWrapper( \"" + procName + "\" );";
         }
 
         private string GetColumnDataType( int dataType )
